@@ -1,0 +1,83 @@
+using UnityEngine;
+
+public static class KTPlayerPrefs
+{
+	#region Setter Methods
+
+	public static void SetInt(string key, int val)
+	{
+		PlayerPrefs.SetString(GetKey(key), GetValue(val));
+		PlayerPrefs.Save();
+	}
+
+	public static void SetString(string key, string val)
+	{
+		PlayerPrefs.SetString(key, val);
+		PlayerPrefs.Save();
+	}
+
+	#endregion
+
+	#region Getter Methods
+
+	public static int GetInt(string key)
+	{
+		return GetActualValue(key);
+	}
+
+	public static string GetString(string key)
+	{
+		return PlayerPrefs.GetString(key);
+	}
+
+	#endregion
+
+	public static void Reset()
+	{
+		PlayerPrefs.DeleteAll();
+		PlayerPrefs.Save();
+	}
+
+	#region Helper Methods
+
+	static int GetActualValue(string key)
+	{
+		string toReturn = PlayerPrefs.GetString(GetKey(key));
+		if(toReturn != null)
+		{
+			string[] splitValue = toReturn.Split(new char[] { '$' });
+			if(splitValue.Length > 1)
+			{
+				string actual = splitValue[1];
+				int converted = 0;
+				int.TryParse(actual, out converted);
+
+				return converted;
+			}
+			else
+			{
+				return 0;
+			}
+		}
+		else
+		{
+			return 0;
+		}
+	}
+
+	static string GetKey(string key)
+	{
+		string toReturn = string.Empty;
+		toReturn = string.Empty + key.GetHashCode() + key;
+		return toReturn;
+	}
+
+	static string GetValue(int val)
+	{
+		string toReturn = string.Empty;
+		toReturn = string.Empty + string.Empty + val.GetHashCode() + "$" + val;
+		return toReturn;
+	}
+
+	#endregion
+}
