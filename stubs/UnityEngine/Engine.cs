@@ -76,17 +76,17 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.frames++;
-			foreach (MonoBehaviour b in Behaviours())
+			foreach (MonoBehaviour b in All<MonoBehaviour>())
 				if (!b.started && b.Live)
 				{
 					b.started = true;
 					Send(b, "Start");
 				}
-			foreach (MonoBehaviour b in Behaviours())
+			foreach (MonoBehaviour b in All<MonoBehaviour>())
 				if (b.started && b.Live)
 					Send(b, "FixedUpdate");
 			Physics.Step();
-			foreach (MonoBehaviour b in Behaviours())
+			foreach (MonoBehaviour b in All<MonoBehaviour>())
 				if (b.started && b.Live)
 					Send(b, "Update");
 
@@ -113,7 +113,7 @@ namespace UnityEngine
 				DestroyNow(pair.Key);
 			}
 
-			foreach (Renderer r in objects.SelectMany(o => o.components).OfType<Renderer>().ToList())
+			foreach (Renderer r in All<Renderer>())
 			{
 				if (r.seen && !r.isVisible && r.gameObject.activeInHierarchy)
 					Broadcast(r.gameObject, "OnBecameInvisible", null);
@@ -144,7 +144,8 @@ namespace UnityEngine
 
 		#endregion
 
-		static List<MonoBehaviour> Behaviours() { return objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToList(); }
+		/*** a snapshot of the scene's components of a type ***/
+		internal static List<T> All<T>() where T : Component { return objects.SelectMany(o => o.components).OfType<T>().ToList(); }
 
 		/*** calls a script's message by name, private ones too; an exception is reported and the frame goes on, as in Unity ***/
 		internal static object Send(MonoBehaviour target, string name, params object[] args)

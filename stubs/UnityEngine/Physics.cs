@@ -83,7 +83,7 @@ namespace UnityEngine
 
 		static List<Collider> Colliders(int layerMask)
 		{
-			return Engine.objects.SelectMany(o => o.components).OfType<Collider>().Where(c => c.Live && (layerMask & (1 << c.gameObject.layer)) != 0).ToList();
+			return Engine.All<Collider>().Where(c => c.Live && (layerMask & (1 << c.gameObject.layer)) != 0).ToList();
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance); }
@@ -152,7 +152,7 @@ namespace UnityEngine
 		internal static void Step()
 		{
 			float dt = Time.fixedDeltaTime;
-			foreach (Rigidbody body in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Rigidbody>().ToList())
+			foreach (Rigidbody body in Engine.All<Rigidbody>().Where(b => b.gameObject.activeInHierarchy))
 			{
 				if (body.isKinematic)
 					continue;
