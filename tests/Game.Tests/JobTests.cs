@@ -57,6 +57,15 @@ public class JobTests : GameTest
 		player.transform.position = new Vector3(250, 0, -250);
 		Engine.Frame();
 		Assert.Equal(new Vector3(190, 0, -190).ToString(), player.transform.position.ToString());
+
+		// running in the air past half a second, facing across z, the player keeps falling
+		player.transform.eulerAngles = new Vector3(0, 270, 0);
+		player.transform.position += Vector3.up * 5;
+		player.Move(new Vector2(0, 1), Constants.PlayerState.kPlayerRunning);
+		Engine.Run(0.6f);
+		player.rigidbody.velocity += Vector3.down * 3;
+		Engine.Run(0.5f);
+		Assert.InRange(player.transform.position.y, 0f, 4f);
 	}
 
 	[Fact]
@@ -121,6 +130,15 @@ public class JobTests : GameTest
 		int placed = Pool().Count(e => !e.IsFree());
 		Engine.Run(11f);
 		Assert.Equal(placed, Pool().Count(e => !e.IsFree()));
+
+		Enemy bat = Put(Constants.EnemyType.kEnemyBat, new Vector3(-60, 0, 0));
+		bat.canFly = true;
+		Engine.Frame();
+		bat.transform.position += Vector3.up * 5;
+		Engine.Frame();
+		bat.ApplyDamage(100);
+		Engine.Run(0.3f);
+		Assert.InRange(bat.transform.position.y, 0f, 4f);
 	}
 
 	[Fact]
@@ -142,6 +160,12 @@ public class JobTests : GameTest
 		duck.Init();
 		Assert.True(duck.IsFree());
 		Assert.False(duck.gameObject.activeSelf);
+
+		duck.extra = Constants.ExtraType.kExtraMate;
+		duck.gameObject.SetActive(true);
+		duck.Init();
+		Engine.Frame();
+		Assert.False(duck.gameObject);
 	}
 
 	[Fact]
@@ -155,6 +179,7 @@ public class JobTests : GameTest
 		player.Move(Vector2.zero, Constants.PlayerState.kPlayerIdle);
 		Assert.True(Controller.IsFamilyMemberUnlocked(1));
 		Assert.True(member.CanHelp);
+		Put(Constants.EnemyType.kEnemyWolf, member.transform.position + (member.homeTransform.position - member.transform.position).normalized * 4).ApplyDamage(100);
 		Engine.Run(8f);
 		Assert.InRange(Vector3.Distance(member.transform.position, member.homeTransform.position), 0f, 2f);
 
@@ -169,6 +194,16 @@ public class JobTests : GameTest
 		Engine.Run(0.5f);
 		member.ReturnBack();
 		Assert.False(member.IsHelping);
+		Engine.Run(10f);
+		Assert.InRange(Vector3.Distance(member.transform.position, member.homeTransform.position), 0f, 2f);
+
+		// called back while it fights
+		Enemy doberman = Put(Constants.EnemyType.kEnemyDoberman, player.transform.position + new Vector3(8, 0, 0));
+		Assert.Equal(Constants.HelpState.kHelpOn, player.CallFamilyMembers());
+		for (int i = 0; i < 250 && doberman.energyBar.valueCurrent == 80; i++)
+			Engine.Frame();
+		Assert.InRange(doberman.energyBar.valueCurrent, 1, 79);
+		member.ReturnBack();
 		Engine.Run(10f);
 		Assert.InRange(Vector3.Distance(member.transform.position, member.homeTransform.position), 0f, 2f);
 	}
@@ -201,6 +236,8 @@ public class JobTests : GameTest
 		Engine.Frame();
 		Enemy croc = Pool().Single(e => e.Type == Constants.EnemyType.kEnemyCroc && e.gameObject.activeSelf);
 		Assert.Equal(30f, Vector3.Distance(croc.transform.position, game.player.transform.position), 0);
+		Engine.Run(100f);
+		Assert.Equal(18, Pool().Count(e => !e.IsFree()));
 	}
 
 	[Fact]

@@ -217,7 +217,6 @@ public class EnemyGenerator : MonoBehaviour {
 					AddEnemy(addedDir[i], areInitialOnes, addVectors[i], null);
 				i++;
 			}
-			totalEnemies += maxCount;
 		}
 	}
 	
@@ -264,6 +263,7 @@ public class EnemyGenerator : MonoBehaviour {
 			
 			enemy.transform.position = target;
 			enemy.gameObject.SetActive(true);
+			totalEnemies++;
 			enemy.Init();
 		}
 	}
@@ -282,6 +282,7 @@ public class EnemyGenerator : MonoBehaviour {
 			
 			enemy.transform.position = target;
 			enemy.gameObject.SetActive(true);
+			totalEnemies++;
 			enemy.Init();
 		}
 	}
@@ -393,7 +394,7 @@ public class EnemyGenerator : MonoBehaviour {
 		}else{
 			if(enemyList.Contains(enemy)){
 				enemyList.Remove(enemy);
-				Destroy(enemy);
+				Destroy(enemy.gameObject);
 			}
 		}
 	}

@@ -148,18 +148,19 @@ public class FamilyMember : MonoBehaviour{
 						if(hit.transform.GetComponent<Enemy>().State != Constants.EnemyState.kEnemyDead){
 							ChangeDirection(hit);
 						}else{
-							state = prevState;
+							if(state == Constants.FamilyMemberState.kFamilyMemberChangingDirection)
+								state = prevState;
 							if(state == Constants.FamilyMemberState.kFamilyMemberIdle){
 								SetStateAndAnim (state , 0);
 							}else if(state == Constants.FamilyMemberState.kFamilyMemberAttacking){
 								SetStateAndAnim (state , 2);
 							}
 							
-							if(targetTransform.gameObject.activeSelf ){
+							if(targetTransform && targetTransform.gameObject.activeSelf ){
 								if(targetTransform.GetComponent<Enemy>().IsHealthZero){
 									BecomeIdle(true);
 								}
-							}else{
+							}else if(targetTransform){
 								BecomeIdle(true);
 							}
 						}
@@ -212,7 +213,7 @@ public class FamilyMember : MonoBehaviour{
 				RigidbodyConstraints.FreezeRotationY | 
 				RigidbodyConstraints.FreezeRotationZ;
 		myRigidBody.velocity = Vector3.zero;
-		SetStateAndAnim( Constants.FamilyMemberState.kFamilyMemberRunningBack , 1);		
+		SetStateAndAnim( Constants.FamilyMemberState.kFamilyMemberRunningBack , 1 , true);		
 	}
 	
 	private void FixedUpdate(){

@@ -313,7 +313,7 @@ public class Enemy: MonoBehaviour
 	//---------------------------
 	void DoPhysics()
 	{
-		if ((state == Constants.EnemyState.kEnemyRunning  || state == Constants.EnemyState.kEnemyIdle))
+		if ((state == Constants.EnemyState.kEnemyRunning  || state == Constants.EnemyState.kEnemyIdle || state == Constants.EnemyState.kEnemyDead))
 		{
 			if (state == Constants.EnemyState.kEnemyRunning)
 			{

@@ -184,7 +184,7 @@ public class KTPlayer : MonoBehaviour {
 			Vector3 velocityToSet = fwd * movingVec.y;
 			if(inAirTime > 0.5f)
 			{
-				float calc = myRigidBody.velocity.z * 1.0f;
+				float calc = myRigidBody.velocity.y * 1.0f;
 				if(calc > 0)
 				{
 					calc *= -1;
