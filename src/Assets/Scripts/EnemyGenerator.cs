@@ -150,8 +150,7 @@ public class EnemyGenerator : MonoBehaviour {
 			else if(enemyChoice <= 18 && enemyChoice >= 16)
 				newEnemyType= Constants.EnemyType.kEnemyBear;
 			timeElapsed += Time.deltaTime;
-			float enemyThreshold= 0.12f;
-			enemyThreshold *= 2;
+			float enemyThreshold= 0.24f;
 			if(timeElapsed > enemyThreshold){
 				newEnemyType= Constants.EnemyType.kEnemyNone;
 				break;
@@ -242,8 +241,7 @@ public class EnemyGenerator : MonoBehaviour {
 			randomX -= Random.Range(30, 50);
 			randomZ -= Random.Range(30, 50);
 		}
-		Vector2 vector = new Vector2(randomX,randomZ);
-		return vector;
+		return new Vector2(randomX,randomZ);
 	}
 	
 	/******************************************************************************************/

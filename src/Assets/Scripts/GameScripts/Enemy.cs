@@ -151,7 +151,6 @@ public class Enemy: MonoBehaviour
 				animation.CrossFade(attackAnimName);
 				DecreaseColliderHeight();
 
-				KTPlayer player = playerTransform.GetComponent<KTPlayer>();
 				CancelInvoke("DecreasePlayerHealth");
 
 				CheckForPlayerRotation();
@@ -351,7 +350,7 @@ public class Enemy: MonoBehaviour
 
 			if (inAirTime > 0.5f)
 			{
-				float gravityY = myRigidbody.velocity.z * 1;
+				float gravityY = myRigidbody.velocity.z;
 				if (gravityY > 0)
 					gravityY *= -1;
 				

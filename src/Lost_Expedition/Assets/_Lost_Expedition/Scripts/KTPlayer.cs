@@ -184,7 +184,7 @@ public class KTPlayer : MonoBehaviour {
 			Vector3 velocityToSet = fwd * movingVec.y;
 			if(inAirTime > 0.5f)
 			{
-				float calc = myRigidBody.velocity.y * 1.0f;
+				float calc = myRigidBody.velocity.y;
 				if(calc > 0)
 				{
 					calc *= -1;
@@ -480,8 +480,7 @@ public class KTPlayer : MonoBehaviour {
 					Enemy enemy = collidersAroundPlayer[i].gameObject.GetComponent<Enemy>();
 					if(enemy.State != Constants.EnemyState.kEnemyDead)
 					{
-						int damageCalc = damageValue;
-						enemy.ApplyDamage(damageCalc);
+						enemy.ApplyDamage(damageValue);
 
 						playSound = true;
 					}

@@ -67,16 +67,12 @@ public static class KTPlayerPrefs
 
 	static string GetKey(string key)
 	{
-		string toReturn = string.Empty;
-		toReturn = string.Empty + key.GetHashCode() + key;
-		return toReturn;
+		return key.GetHashCode() + key;
 	}
 
 	static string GetValue(int val)
 	{
-		string toReturn = string.Empty;
-		toReturn = string.Empty + string.Empty + val.GetHashCode() + "$" + val;
-		return toReturn;
+		return val.GetHashCode() + "$" + val;
 	}
 
 	#endregion

@@ -74,9 +74,7 @@ public class KTSlider : MonoBehaviour
 	public void SetValue(int curValue, int maxValue)
 	{
 		AssignSlider();
-		float actualValue = (float)curValue/(float)maxValue;
-
-		slider.value = actualValue;
+		slider.value = (float)curValue/maxValue;
 	}
 
 	public void UpdateSliderValue(float val)
