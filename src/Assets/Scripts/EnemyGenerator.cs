@@ -301,23 +301,23 @@ public class EnemyGenerator : MonoBehaviour {
 		Vector3 pos3 = Vector3.zero;// extra
 		Vector3 pos4 = Vector3.zero;// extra4
 
-		float timeVal= 0.04f;
+		float spacingVal= 0.04f;
 		
 		if (randomPos < 5) {
-			pos1 = new Vector3(-timeVal, 0f, -1f);
+			pos1 = new Vector3(-spacingVal, 0f, -1f);
 			pos2 = new Vector3(0f, 0f, -1f);
-			pos3 = new Vector3(timeVal, 0f, -1f);
-			pos4 = new Vector3(timeVal*1.5f, 0f, -1f);
+			pos3 = new Vector3(spacingVal, 0f, -1f);
+			pos4 = new Vector3(spacingVal*1.5f, 0f, -1f);
 		} else if (randomPos < 10) {
-			pos1 = new Vector3(-1f, 0f, -timeVal);
+			pos1 = new Vector3(-1f, 0f, -spacingVal);
 			pos2 = new Vector3(-1f, 0f, 0f);
-			pos3 = new Vector3(-1f, 0f, timeVal);
-			pos4 = new Vector3(-1f, 0f, timeVal*1.5f);
+			pos3 = new Vector3(-1f, 0f, spacingVal);
+			pos4 = new Vector3(-1f, 0f, spacingVal*1.5f);
 		} else if (randomPos < 15) {
-			pos1 = new Vector3(1f, 0f, -timeVal);
+			pos1 = new Vector3(1f, 0f, -spacingVal);
 			pos2 = new Vector3(1f, 0f, 0f);
-			pos3 = new Vector3(1f, 0f, timeVal);
-			pos4 = new Vector3(1f, 0f, timeVal*1.5f);
+			pos3 = new Vector3(1f, 0f, spacingVal);
+			pos4 = new Vector3(1f, 0f, spacingVal*1.5f);
 		}
 		
 		float randomAddValue = GetAddValue(false);

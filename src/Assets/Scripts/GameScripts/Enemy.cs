@@ -216,14 +216,14 @@ public class Enemy: MonoBehaviour
 	void CheckInFront()
 	{	
 		RaycastHit hit;
-		float xzHit = 0f;
+		float upVal = 0f;
 
 		if (isSmall)
-			xzHit = collider.bounds.extents.y / 2 * smallColliderMultiplier;
+			upVal = collider.bounds.extents.y / 2 * smallColliderMultiplier;
 		else
-			xzHit = -(collider.bounds.extents.y / 2);
+			upVal = -(collider.bounds.extents.y / 2);
 
-		bool isLinecast = Physics.Linecast(new Vector3(collider.bounds.center.x, collider.bounds.center.y + xzHit, collider.bounds.center.z), lineCastEnd.position, out hit);
+		bool isLinecast = Physics.Linecast(new Vector3(collider.bounds.center.x, collider.bounds.center.y + upVal, collider.bounds.center.z), lineCastEnd.position, out hit);
 
 		if (isLinecast)
 		{
@@ -552,16 +552,16 @@ public class Enemy: MonoBehaviour
 
 		myRigidbody.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezeRotationY;
 
-		float xzHit = 0f;
+		float upVal = 0f;
 		if (isSmall)
-			xzHit = collider.bounds.extents.y / 2 * smallColliderMultiplier;
+			upVal = collider.bounds.extents.y / 2 * smallColliderMultiplier;
 		else
-			xzHit = -(collider.bounds.extents.y / 2);
+			upVal = -(collider.bounds.extents.y / 2);
 
 		if (gameObject.GetComponentInChildren<Renderer>() && !gameObject.GetComponentInChildren<Renderer>().enabled)
 			gameObject.GetComponentInChildren<Renderer>().enabled = true;
 
-		lineCastEnd.position = new Vector3(lineCastEnd.position.x, collider.bounds.center.y + xzHit, lineCastEnd.position.z);
+		lineCastEnd.position = new Vector3(lineCastEnd.position.x, collider.bounds.center.y + upVal, lineCastEnd.position.z);
 
 		if (!isColliderTriggerEnemy)
 			gameObject.SetActive(false);

@@ -184,12 +184,12 @@ public class KTPlayer : MonoBehaviour {
 			Vector3 velocityToSet = fwd * movingVec.y;
 			if(inAirTime > 0.5f)
 			{
-				float calc = myRigidBody.velocity.y;
-				if(calc > 0)
+				float gravityY = myRigidBody.velocity.y;
+				if(gravityY > 0)
 				{
-					calc *= -1;
+					gravityY *= -1;
 				}
-				velocityToSet = new Vector3(velocityToSet.x, calc, velocityToSet.z);
+				velocityToSet = new Vector3(velocityToSet.x, gravityY, velocityToSet.z);
 			}
 
 			myRigidBody.velocity = velocityToSet;
@@ -579,7 +579,7 @@ public class KTPlayer : MonoBehaviour {
 		{
 			toReturn = Constants.HelpState.kHelpOn;
 
-			float[] setForString = new float[familyMembers.Length];
+			float[] posChangeValues = new float[familyMembers.Length];
 			Vector3[] setDirection = new Vector3[familyMembers.Length];
 
 			setDirection[0] = Vector3.left;
@@ -587,14 +587,14 @@ public class KTPlayer : MonoBehaviour {
 			setDirection[2] = Vector3.right;
 			setDirection[3] = Vector3.back;
 
-			float startI = -3;
-			for(int i = 0; i < setForString.Length; i++)
+			float posChangeValue = -3;
+			for(int i = 0; i < posChangeValues.Length; i++)
 			{
-				setForString[i] = startI;
-				startI += 1.5f;
-				if(i == (setForString.Length / 2) - 1)
+				posChangeValues[i] = posChangeValue;
+				posChangeValue += 1.5f;
+				if(i == (posChangeValues.Length / 2) - 1)
 				{
-					startI += 1.5f;
+					posChangeValue += 1.5f;
 				}
 			}
 

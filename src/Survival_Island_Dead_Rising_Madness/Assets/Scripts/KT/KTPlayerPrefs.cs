@@ -42,10 +42,10 @@ public static class KTPlayerPrefs
 
 	static int GetActualValue(string key)
 	{
-		string toReturn = PlayerPrefs.GetString(GetKey(key));
-		if(toReturn != null)
+		string storedValue = PlayerPrefs.GetString(GetKey(key));
+		if(storedValue != null)
 		{
-			string[] splitValue = toReturn.Split(new char[] { '$' });
+			string[] splitValue = storedValue.Split(new char[] { '$' });
 			if(splitValue.Length > 1)
 			{
 				string actual = splitValue[1];
