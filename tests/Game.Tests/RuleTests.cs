@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/*** The rules, branches and error paths that the jobs rest on ***/
+/*** The rules, branches and error paths that the gameplay rests on ***/
 public class RuleTests : GameTest
 {
 	[Fact]

@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/*** One test a job, through the scene as the game joins it ***/
-public class JobTests : GameTest
+/*** One test for each thing the game does, through the scene as the game joins it ***/
+public class GameplayTests : GameTest
 {
 	[Fact]
 	public void LevelStartShowsUnlockedFamilyAndPlacesEnemiesWhenTheIntroEnds()
